@@ -41,15 +41,17 @@ namespace QuoteScreensaver
             
             //Read Quotes from textfile
             quotes = new List<string>();
-            // The relative path is resolved against the current directory.
-            if (!File.Exists("quotes.txt"))
+            // The current directory is tried first. The system starts a screensaver elsewhere, so
+            // without a file there the one beside the screensaver is read.
+            string quotesPath = File.Exists("quotes.txt") ? "quotes.txt" : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "quotes.txt");
+            if (!File.Exists(quotesPath))
             {
                 quotes.Add("A quotes file (quotes.txt) was not found, please create one in the same directory as the screensaver");
                 currentQuote = "A quotes file (quotes.txt) was not found, please create one in the same directory as the screensaver";
             }
             else
             {
-                StreamReader quotesFileReader = new StreamReader("quotes.txt");
+                StreamReader quotesFileReader = new StreamReader(quotesPath);
                 string quotesList = quotesFileReader.ReadToEnd();
                 quotesFileReader.Close();
                 // Quotes are separated by "+++". Empty pieces are dropped, but whitespace and line
@@ -77,8 +79,12 @@ namespace QuoteScreensaver
             // A new Random is seeded from the clock on every call, so two calls very close
             // together can return the same quote.
             Random quoteChooser = new Random();
-            // Next's upper bound is exclusive, so this covers every index. If the file holds only
-            // "+++" separators, the list is empty and indexing throws.
+            // If the file holds no quote, such as only "+++" separators, there is none to show.
+            if (quotes.Count == 0)
+            {
+                return "";
+            }
+            // Next's upper bound is exclusive, so this covers every index.
             int quoteNo = quoteChooser.Next(0, quotes.Count);
             return quotes[quoteNo];
         }
@@ -164,8 +170,8 @@ namespace QuoteScreensaver
             e.Graphics.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
             Rectangle quoteTextBounds = new Rectangle();
             quoteTextBounds.Location = new Point(0, 0);
-            // The text is centred in the combined monitor area, not in the form's own client size.
-            quoteTextBounds.Size = screenSize;
+            // The text is centred in the form's own client area.
+            quoteTextBounds.Size = ClientSize;
 
             TextRenderer.DrawText(e.Graphics, currentQuote, Font, quoteTextBounds, quoteTextColor, Color.Transparent, TextFormatFlags.WordBreak | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             base.OnPaint(e);

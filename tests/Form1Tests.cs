@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -12,12 +13,15 @@ namespace QuoteScreensaver
     public class Form1Tests : IDisposable
     {
         private static readonly string[] Pieces = { "First quote\n", "\n Second quote ", " Third" };
+        private static readonly string BesideTheScreensaver = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "quotes.txt");
         private readonly string oldDirectory = Environment.CurrentDirectory;
         private Form1 form;
 
         public Form1Tests()
         {
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            // The build copies the sample quotes beside the screensaver, where Form1 looks next.
+            File.Delete(BesideTheScreensaver);
         }
 
         public void Dispose()
@@ -29,13 +33,18 @@ namespace QuoteScreensaver
             string testDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = oldDirectory;
             Directory.Delete(testDirectory, true);
+            File.Delete(BesideTheScreensaver);
         }
 
-        private void ShowForm(bool withQuotesFile)
+        private void ShowForm(string quotesPath)
         {
-            if (withQuotesFile)
+            if (form != null)
             {
-                File.WriteAllText("quotes.txt", string.Join("+++", Pieces) + "+++");
+                form.Close();
+            }
+            if (quotesPath != null)
+            {
+                File.WriteAllText(quotesPath, string.Join("+++", Pieces) + "+++");
             }
             form = new Form1();
             form.Show();
@@ -63,18 +72,28 @@ namespace QuoteScreensaver
         [Fact]
         public void QuotesAreReadFromTheFileAndSplitOnTheSeparator()
         {
-            ShowForm(true);
+            ShowForm("quotes.txt");
             Assert.Equal(Pieces, Field<System.Collections.Generic.List<string>>("quotes"));
             for (int i = 0; i < 20; i++)
             {
                 Assert.Contains(form.GetRandomQuote(), Pieces);
             }
+
+            // Started by the system in another directory, the screensaver reads the file beside it.
+            File.Delete("quotes.txt");
+            ShowForm(BesideTheScreensaver);
+            Assert.Equal(Pieces, Field<System.Collections.Generic.List<string>>("quotes"));
+
+            // A file of separators alone holds no quote to choose.
+            File.WriteAllText("quotes.txt", "+++");
+            ShowForm(null);
+            Assert.Equal("", form.GetRandomQuote());
         }
 
         [Fact]
         public void WithoutAQuotesFileTheHintNamingItIsShown()
         {
-            ShowForm(false);
+            ShowForm(null);
             Assert.Contains("quotes.txt", Field<string>("currentQuote"));
             Assert.Contains("quotes.txt", form.GetRandomQuote());
         }
@@ -82,10 +101,28 @@ namespace QuoteScreensaver
         [Fact]
         public void TheQuoteThreadSwapsInAQuoteAfterItsFadeOut()
         {
-            ShowForm(true);
+            ShowForm("quotes.txt");
             Assert.Equal("", Field<string>("currentQuote"));
             Assert.True(PumpUntil(() => Field<string>("currentQuote") != ""));
             Assert.Contains(Field<string>("currentQuote"), Pieces);
+
+            // Faded in, the quote stands in the middle of the form, whatever the screens' size.
+            Assert.True(PumpUntil(() => Field<Color>("quoteTextColor").R == 198));
+            Bitmap image = new Bitmap(form.ClientSize.Width, form.ClientSize.Height);
+            form.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+            Rectangle text = Rectangle.Empty;
+            for (int x = 0; x < image.Width; x += 2)
+            {
+                for (int y = 0; y < image.Height; y += 2)
+                {
+                    if (image.GetPixel(x, y).R > 100)
+                    {
+                        text = text.IsEmpty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(text, new Rectangle(x, y, 1, 1));
+                    }
+                }
+            }
+            Assert.InRange(text.X + text.Width / 2 - image.Width / 2, -image.Width / 10, image.Width / 10);
+            Assert.InRange(text.Y + text.Height / 2 - image.Height / 2, -image.Height / 10, image.Height / 10);
         }
 
         [Fact]
@@ -97,7 +134,7 @@ namespace QuoteScreensaver
             AppDomain.CurrentDomain.UnhandledException += onFault;
             try
             {
-                ShowForm(true);
+                ShowForm("quotes.txt");
                 Thread quoteThread = Field<Thread>("quoteThread");
                 typeof(Form1).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyPressEventArgs('a') });
                 Assert.True(form.IsDisposed);
