@@ -52,11 +52,11 @@ namespace QuoteScreensaver
             else
             {
                 StreamReader quotesFileReader = new StreamReader(quotesPath);
-                string quotesList = quotesFileReader.ReadToEnd();
+                string quotesText = quotesFileReader.ReadToEnd();
                 quotesFileReader.Close();
                 // Quotes are separated by "+++". Empty pieces are dropped, but whitespace and line
                 // breaks around each quote are kept.
-                quotes.AddRange(quotesList.Split(new[] { "+++" }, StringSplitOptions.RemoveEmptyEntries));
+                quotes.AddRange(quotesText.Split(new[] { "+++" }, StringSplitOptions.RemoveEmptyEntries));
             }
 
             //Set other params
