@@ -143,10 +143,9 @@ namespace QuoteScreensaver
             while (true)
             {
                 FadeQuoteOut();
-                string newQuote = GetRandomQuote();
                 // The swap happens right after the fade-out, while the text is near black, so the
                 // new quote is never shown at full brightness before it fades in.
-                currentQuote = newQuote;
+                currentQuote = GetRandomQuote();
                 Thread.Sleep(1000);
                 FadeQuoteIn();
                 Thread.Sleep(15000);
