@@ -60,7 +60,7 @@ namespace QuoteScreensaver
             }
 
             //Set other params
-            quoteTextColor = Color.FromArgb(255, 255, 255, 255);
+            quoteTextColor = Color.White;
 
             // The thread starts before the window handle exists, and its first fade-out calls into
             // the form.
